@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Tracks a single horizontal drag, moves the camera target sideways while dragging, and raises
