@@ -64,7 +64,7 @@ namespace DeadMosquito.AndroidGoodies
             }
         }
 
-        // host hook: grants or revokes a permission on the device
+        // Called by EngineLoop.Reset: grants or revokes a permission on the device
         public static void SetPermissionGranted(string permission, bool isGranted)
         {
             if (isGranted)
@@ -77,8 +77,8 @@ namespace DeadMosquito.AndroidGoodies
             }
         }
 
-        // host hook: a fresh install (nothing granted, user allows, rationale shown, no requests) and a fresh AGSettings
-        public static void Reset()
+        // Called by EngineLoop.Reset: a fresh install (nothing granted, user allows, rationale shown, no requests) and a fresh AGSettings
+        internal static void Reset()
         {
             granted.Clear();
             UserGrants = true;

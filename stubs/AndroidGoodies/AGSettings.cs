@@ -12,8 +12,8 @@ namespace DeadMosquito.AndroidGoodies
             OpenedApplicationDetails.Add(package);
         }
 
-        // host hook: forgets the opened screens (AGPermissions.Reset calls it too)
-        public static void Reset()
+        // Called by EngineLoop.Reset: forgets the opened screens (AGPermissions.Reset calls it too)
+        internal static void Reset()
         {
             OpenedApplicationDetails.Clear();
         }

@@ -73,8 +73,8 @@ namespace CrossPromo
             CrossPromo.state = state;
         }
 
-        // host hook: not initialized, no options, state Hidden
-        public static void Reset()
+        // Called by EngineLoop.Reset: not initialized, no options, state Hidden
+        internal static void Reset()
         {
             initialized = false;
             state = State.Hidden;

@@ -26,8 +26,8 @@ namespace Facebook.Unity
             ActivateAppCount++;
         }
 
-        // host hook: back to a fresh, uninitialized SDK with no recorded calls
-        public static void Reset()
+        // Called by EngineLoop.Reset: back to a fresh, uninitialized SDK with no recorded calls
+        internal static void Reset()
         {
             IsInitialized = false;
             InitCount = 0;

@@ -92,7 +92,7 @@ public class IronSourceAgent
         IronSourceEvents.RewardedVideoClosed();
     }
 
-    // host hook: whether a rewarded video is loaded; raises onRewardedVideoAvailabilityChangedEvent when the value changes
+    // Called by EngineLoop.Reset: whether a rewarded video is loaded; raises onRewardedVideoAvailabilityChangedEvent when the value changes
     public static void SetRewardedVideoAvailable(bool available)
     {
         if (rewardedVideoAvailable == available)
@@ -103,20 +103,20 @@ public class IronSourceAgent
         IronSourceEvents.RewardedVideoAvailabilityChanged(available);
     }
 
-    // host hook: whether the next loadInterstitial finds an ad (an interstitial already loaded stays ready)
+    // Called by EngineLoop.Reset: whether the next loadInterstitial finds an ad (an interstitial already loaded stays ready)
     public static void SetInterstitialAvailable(bool available)
     {
         interstitialAvailable = available;
     }
 
-    // host hook: the reward a placement pays; unregistered placements pay 1 of a reward named like the placement
+    // Called by EngineLoop.Reset: the reward a placement pays; unregistered placements pay 1 of a reward named like the placement
     public static void SetPlacementReward(string placement, string rewardName, int amount)
     {
         placementRewards[placement] = new IronSourcePlacement(placement, rewardName, amount);
     }
 
-    // host hook: forgets every switch, record and reward, and drops all IronSourceEvents subscribers
-    public static void Reset()
+    // Called by EngineLoop.Reset: forgets every switch, record and reward, and drops all IronSourceEvents subscribers
+    internal static void Reset()
     {
         rewardedVideoAvailable = false;
         interstitialAvailable = false;

@@ -41,8 +41,8 @@ namespace UnityEngine.Analytics
             return AnalyticsResult.Ok;
         }
 
-        // host hook: forgets the recorded events
-        public static void Reset()
+        // Called by EngineLoop.Reset: forgets the recorded events
+        internal static void Reset()
         {
             Events.Clear();
         }

@@ -77,6 +77,12 @@ namespace UnityEngine
             pendingDestroy.Clear();
             fixedAccumulator = 0f;
             Time.Reset();
+            Facebook.Unity.FB.Reset();
+            IronSourceAgent.Reset();
+            DeadMosquito.AndroidGoodies.AGPermissions.Reset();
+            CrossPromo.CrossPromo.Reset();
+            Analytics.Analytics.Reset();
+            Purchasing.FakeBilling.Reset();
             foreach (Action reset in resetters)
             {
                 reset();

@@ -312,7 +312,7 @@ namespace UnityEngine.Purchasing
         public static readonly List<string> Purchases = new List<string>(); // host hook: product ids of every InitiatePurchase, paid or not
         public static readonly HashSet<string> Owned = new HashSet<string>(); // host hook: non-consumables paid so far; they come back with a receipt on the next Initialize
 
-        // host hook: the price a product shows (default 0.99)
+        // Called by EngineLoop.Reset: the price a product shows (default 0.99)
         public static void SetPrice(string productId, decimal price)
         {
             prices[productId] = price;
@@ -330,8 +330,8 @@ namespace UnityEngine.Purchasing
             return "{\"Store\":\"fake\",\"TransactionID\":\"fake-" + transactions + "\",\"ProductID\":\"" + definition.storeSpecificId + "\"}";
         }
 
-        // host hook: unpaid billing, default prices, no key, no controller, no purchases, nothing owned
-        public static void Reset()
+        // Called by EngineLoop.Reset: unpaid billing, default prices, no key, no controller, no purchases, nothing owned
+        internal static void Reset()
         {
             Pays = false;
             prices.Clear();
