@@ -122,7 +122,7 @@ public class PlayerCamera : MonoBehaviour, IPlayerCamera
     /// A changed slot re-runs Init only when it belongs to the current mode. The other slot is just
     /// stored until the next toggle.
     /// </summary>
-    public void SetControlOptions(CameraOptions orbit, CameraOptions fps)
+    public void SetControlOptions(CameraOptions orbit, CameraOptions fps = null)
     {
         if (activeOptions[0] != orbit)
         {
@@ -318,12 +318,12 @@ public class PlayerCamera : MonoBehaviour, IPlayerCamera
 
     /// <summary>
     /// ToggleCameraMode runs Init before shouldAnimateTargetChange is updated below, so a toggle in
-    /// this call uses the cameraTransition value from the previous call.
+    /// this call uses the animateChange value from the previous call.
     /// </summary>
-    public void UpdateFromController(bool viewMode, bool toogleView, float zoomValue, float xViewDelta, float yViewDelta, bool cameraTransition)
+    public void UpdateFromController(bool viewMode = false, bool toogleView = false, float targetDistanceDelta = 0f, float xViewDelta = 0f, float yViewDelta = 0f, bool animateChange = true)
     {
         manualControl = viewMode;
-        zoom = zoomValue;
+        zoom = targetDistanceDelta;
 
         if (toogleView)
         {
@@ -341,7 +341,7 @@ public class PlayerCamera : MonoBehaviour, IPlayerCamera
             verticalFreeLookDelta = yViewDelta;
         }
 
-        shouldAnimateTargetChange = cameraTransition;
+        shouldAnimateTargetChange = animateChange;
     }
 
     private void ToggleCameraMode()
