@@ -294,6 +294,7 @@ public class CourseSelectionLogic : MonoBehaviour
 		GamePlayData.SelectedCourseFilePath = courseInfo.FilePath;
 		GamePlayData.IsEditor = isEditor;
 		GamePlayData.IsCourseSelection = false;
+		GamePlayData.CourseIndex = courseInfo.transform.GetSiblingIndex();
 
 		if(isEditor)
 		{
