@@ -15,6 +15,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly List<Action> resetters = new List<Action>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static float fixedAccumulator;
 
         /// <summary>Runs one frame of deltaTime seconds. // host hook</summary>
@@ -22,6 +23,11 @@ namespace UnityEngine
         {
             Time.Advance(deltaTime);
             FlushDestroy();
+            foreach (Action action in nextFrame.ToArray())
+            {
+                nextFrame.Remove(action);
+                action();
+            }
             Input.BeginFrame();
             RunStarts();
             fixedAccumulator += deltaTime * Time.timeScale;
@@ -75,6 +81,7 @@ namespace UnityEngine
             roots.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
+            nextFrame.Clear();
             fixedAccumulator = 0f;
             Time.Reset();
             Facebook.Unity.FB.Reset();
@@ -87,6 +94,12 @@ namespace UnityEngine
             {
                 reset();
             }
+        }
+
+        /// <summary>Runs an answer of an outside service at the start of the next frame.</summary>
+        internal static void NextFrame(Action action)
+        {
+            nextFrame.Add(action);
         }
 
         /// <summary>Lets a part of the stand-in clear its own state on Reset.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's physics: BoxCollider as an oriented box, Rigidbody (gravity, velocity,
-// forces, no collision response), raycasts and sphere casts, and the trigger/collision messages sent
+// forces, no collision response: a body at rest on a solid collider sleeps until woken), raycasts and sphere casts, and the trigger/collision messages sent
 // each fixed step. Own code, no Unity source.
 using System;
 using System.Collections.Generic;
@@ -185,6 +185,10 @@ namespace UnityEngine
             Vector3 force = pendingForce;
             pendingForce = Vector3.zero;
             if (destroyed || kinematic || owner == null || !owner.IsLive)
+            {
+                return;
+            }
+            if (force == Vector3.zero && linearVelocity == Vector3.zero && Physics.IsSupported(this))
             {
                 return;
             }
@@ -631,6 +635,34 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        /// <summary>
+        /// No collision response here, so a body at rest that touches a solid collider of another
+        /// body or of the static world stays asleep on it until a force or a velocity wakes it.
+        /// </summary>
+        internal static bool IsSupported(Rigidbody rb)
+        {
+            foreach (Collider own in colliders)
+            {
+                if (!own.Live || own.isTrigger || own.AttachedBody != rb)
+                {
+                    continue;
+                }
+                OrientedBox box = own.WorldBox;
+                for (int k = 0; k < 3; k++)
+                {
+                    box.half[k] += 0.01f;
+                }
+                foreach (Collider other in colliders)
+                {
+                    if (other.Live && !other.isTrigger && other.AttachedBody != rb && box.Overlaps(other.WorldBox))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -234,8 +234,14 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Answers at once: OnInitialized with one product per AddProduct, or OnInitializeFailed(NoProductsAvailable).
+        // Answers on the next frame, as the store's connection does: OnInitialized with one product
+        // per AddProduct, or OnInitializeFailed(NoProductsAvailable).
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            EngineLoop.NextFrame(() => Answer(listener, builder));
+        }
+
+        static void Answer(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (builder == null || builder.definitions.Count == 0)
             {
@@ -275,9 +281,15 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
 
+            // The purchase dialog answers on the next frame.
             public void InitiatePurchase(string productId)
             {
                 FakeBilling.Purchases.Add(productId);
+                EngineLoop.NextFrame(() => Answer(productId));
+            }
+
+            void Answer(string productId)
+            {
                 Product product = products.WithID(productId);
                 if (product == null)
                 {
