@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Loads scenes by name, at once or after a delay in real time. Kept across scene loads; made on
-/// first use when no scene holds one.
+/// Loads scenes by name, at once or after a delay in real time. The boot scene holds it; it is kept
+/// across scene loads.
 /// </summary>
 public class SceneLoader : MonoBehaviour
 {
@@ -12,14 +12,7 @@ public class SceneLoader : MonoBehaviour
 
 	public static SceneLoader Instance
 	{
-		get
-		{
-			if (instance == null)
-			{
-				instance = new GameObject("SceneLoader").AddComponent<SceneLoader>();
-			}
-			return instance;
-		}
+		get { return instance; }
 	}
 
 	private void Awake()
