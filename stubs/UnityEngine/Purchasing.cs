@@ -235,7 +235,8 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         // Answers on the next frame, as the store's connection does: OnInitialized with one product
-        // per AddProduct, or OnInitializeFailed(NoProductsAvailable).
+        // per AddProduct, or OnInitializeFailed(NoProductsAvailable). There is no store listing, so
+        // the products have a price but no title or description.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             EngineLoop.NextFrame(() => Answer(listener, builder));
@@ -254,7 +255,7 @@ namespace UnityEngine.Purchasing
                 ProductDefinition definition = builder.definitions[i];
                 decimal price = FakeBilling.GetPrice(definition.id);
                 string priceString = "$" + price.ToString("0.00", CultureInfo.InvariantCulture);
-                products[i] = new Product(definition, new ProductMetadata(priceString, definition.id, "", "USD", price), true);
+                products[i] = new Product(definition, new ProductMetadata(priceString, "", "", "USD", price), true);
                 if (definition.type != ProductType.Consumable && FakeBilling.Owned.Contains(definition.id))
                 {
                     products[i].receipt = FakeBilling.Receipt(definition);
