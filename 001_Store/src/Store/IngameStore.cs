@@ -29,7 +29,7 @@ namespace Store {
 		private static IngameStoreVisibilityDelegate storeVisibilityCallback;
 		private static LocaDelegate locaCallback;
 
-		public static Action<string> UnlockContentCallback;
+		public static Action<string> UnlockContentCallback = delegate(string id) { return; };
 
 		public static bool busy { get; protected set; }
 		public static bool initialized { get; protected set; }
