@@ -429,6 +429,7 @@ namespace Store {
 			}
 
 			PlayerPrefs.SetString(savekeyNew, s);
+			PlayerPrefs.Save();
 		}
 
 		#endregion
@@ -760,6 +761,7 @@ namespace Store {
 			if (instance.timeFirstStart == DateTime.MinValue) {
 				instance.timeFirstStart = DateTime.Now;
 				PlayerPrefs.SetString(savekeyFirstStart, instance.timeFirstStart.ToString("yyyy-MM-dd HH:mm:ss"));
+				PlayerPrefs.Save();
 			}
 			instance.CountNewItems(true);
 		}
