@@ -79,7 +79,7 @@ public class FontManager : MonoBehaviour
 
 		// Puts every loca character plus the digits into the font textures, so the glyphs exist
 		// before first display.
-		fontCounter.RequestCharactersInTexture(locaChars + "0123456789");
+		fontStd.RequestCharactersInTexture(locaChars + "0123456789");
 		fontBold.RequestCharactersInTexture(locaChars + "0123456789");
 		fontCounter.RequestCharactersInTexture("0123456789");
 	}
