@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject, Component, Behaviour, MonoBehaviour and ScriptableObject:
-// components, the active state, lookups in hierarchy order and the life-cycle bookkeeping. Own code.
+// components, the active state, lookups in hierarchy order and by name, and the life-cycle bookkeeping. Own code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -189,6 +189,19 @@ namespace UnityEngine
                 }
             }
             return default(T);
+        }
+
+        /// <summary>The first live, active object with this name, or null.</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in EngineLoop.LiveObjects())
+            {
+                if (go.activeInHierarchy && go.name == name)
+                {
+                    return go;
+                }
+            }
+            return null;
         }
 
         public void SendMessage(string methodName)
