@@ -71,6 +71,7 @@ public class OptionsMenuUI : MonoBehaviour
 	public void SetState(OptionsMenu.State _state)
 	{
 		state = _state;		
-		objStartButton.SetActive(state == OptionsMenu.State.start);
+		// Leaving the start state keeps the button active, so Update can slide it out.
+		objStartButton.SetActive(state == OptionsMenu.State.start || objStartButton.activeSelf);
 	}
 }
