@@ -124,8 +124,9 @@ public class DecoShopItemUI : MonoBehaviour {
 
     public void BecameVisible() {
         // The stop timer starts only while the entry is visible, so the animation keeps running
-        // until the player has actually seen it for animationStopDelay seconds.
-        if (myAnimator.GetBool(unlockedAnimationHash))
+        // until the player has actually seen it for animationStopDelay seconds. A pending stop is
+        // kept, so BecameInvisible can cancel it.
+        if (myAnimator.GetBool(unlockedAnimationHash) && delayedStopRoutine == null)
             delayedStopRoutine = StartCoroutine(DelayedStop());
     }
 
@@ -143,6 +144,7 @@ public class DecoShopItemUI : MonoBehaviour {
         yield return new WaitForSecondsRealtime(animationStopDelay);
 
         myAnimator.SetBool("run", false);
+        delayedStopRoutine = null;
     }
 
     private void UpdateFade(int coincount) {
