@@ -137,12 +137,11 @@ public class HorseCare : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A finished care goes back to the menu: the zoomed-in view of the horse and the care buttons.
+	/// A finished care goes back to the care buttons.
 	/// </summary>
 	private void EndCare()
 	{
 		Reset();
-		horseSelection.SceneCamera.SetControlOptions(horseSelection.CurrentSelectedHorse.selectionZoomedInCamOptions, null);
 		careButtons.ShowButtons();
 	}
 }
