@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Debug, Application and Screen: logs go to the console and to
-// Application.logMessageReceived; OpenURL and Quit are recorded. Own code, no Unity source.
+// Application.logMessageReceived; OpenURL and Quit are recorded (Quit saves PlayerPrefs, as Unity does). Own code, no Unity source.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -131,6 +131,7 @@ namespace UnityEngine
         {
             QuitCount++;
             EngineLoop.Broadcast("OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
         internal static void RaiseLog(string text, LogType type)
