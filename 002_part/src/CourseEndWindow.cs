@@ -241,7 +241,7 @@ public class CourseEndWindow : UIWindow
 
 				coin.Init(CollectCoin, null, CoinAnimationStarted);
 				coin.SetScaleAnimationProperties(coinScaleStart, coinScaleMiddle, coinScaleEnd, scaleUsesNormalizedAnimationTime);
-				coin.StartAnimationCurved(coinImage.transform.position, BasicSceneLogic.CoinImage.transform.position, tempTangentIn, tempTangentOut, coinCollectAnimationType, coinCollectAnimationDuration, delay * i);
+				coin.StartAnimationCurved(coinImage.transform.position, BasicSceneLogic.CoinImage.transform.position, tempTangentIn, tempTangentOut, coinCollectAnimationType, coinCollectAnimationDuration, delay * i, true);
 			}
 
 			foreach (var b in buttons)
