@@ -304,11 +304,10 @@ public class MainLogic : MonoBehaviour
 			yield return new WaitForSecondsRealtime(secondsBeforeGameStart);	
 		}
 		
-		countdowner.gameObject.SetActive(true);
-
 		// Editor testing skips the countdown and start sound so play begins at once.
 		if (!GamePlayData.IsEditorTesting)
 		{
+			countdowner.gameObject.SetActive(true);
 			countdowner.StartCountdown(countDownSeconds);
 			
 			while (!countdowner.countdownFinished)
