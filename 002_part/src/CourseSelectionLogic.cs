@@ -306,7 +306,7 @@ public class CourseSelectionLogic : MonoBehaviour
 		}
 		else
 		{
-			GameData.SetLastPlayedCourseIndex(GamePlayData.SelectedLocationName, courseInfo.transform.GetSiblingIndex());
+			GameData.SetLastPlayedCourseIndex(GamePlayData.SelectedLocationName + (GamePlayData.IsUserCourse ? "_editor" : string.Empty), courseInfo.transform.GetSiblingIndex());
 
 			BasicSceneLogic.SetPlayableMode();
 		}
