@@ -454,6 +454,7 @@ public class SceneObjectsTools : InputListener
 
     public void ResetForceSelection()
     {
+        currentValidInputID = -1;
         currentPressed = null;
     }
 
