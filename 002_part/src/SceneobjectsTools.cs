@@ -605,16 +605,9 @@ public class SceneObjectsTools : InputListener
             // Whether the object was ordered must be read before the count and hierarchy change
             // below.
             bool wasOrdered = sceneObj.transform.GetSiblingIndex() <= instance.lastOrderedIndex;
-            if(instance.currentTool == ToolType.None)
-            {
-                deletCommand = new CreateDeleteCommand(sceneObj.gameObject, sceneObj.MyAsset, wasOrdered, true);
-            }
-            else
-            {
-                // When a tool is active, the command keeps the pre-drag pose rather than the
-                // current one.
-                deletCommand = new CreateDeleteCommand(sceneObj.gameObject, instance.preTranslatePosition, instance.preRotateRotation, sceneObj.MyAsset, wasOrdered, true);
-            }
+            // The command keeps the current pose: a drag in progress has been cancelled back to its
+            // start by then, and the pose from the last press is stale once a step moved the object.
+            deletCommand = new CreateDeleteCommand(sceneObj.gameObject, sceneObj.MyAsset, wasOrdered, true);
         }
 
         if(sceneObj.transform.GetSiblingIndex() <= instance.lastOrderedIndex)
