@@ -53,6 +53,7 @@ public class ObjectListTools : InputListener
                     if (instantiatedSceneObject != null)
                     {
                         SceneObjectsTools.DeleteSceneObj(instantiatedSceneObject, false);
+                        instantiatedSceneObject = null;
                     }
                     wasOnUI = true;
                 }
