@@ -89,14 +89,6 @@ namespace UnityEngine
                 new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
     }
 
     public struct GradientColorKey

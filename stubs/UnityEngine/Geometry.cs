@@ -61,13 +61,6 @@ namespace UnityEngine
                 && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public void Encapsulate(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            SetMinMax(
-                new Vector3(Mathf.Min(lo.x, point.x), Mathf.Min(lo.y, point.y), Mathf.Min(lo.z, point.z)),
-                new Vector3(Mathf.Max(hi.x, point.x), Mathf.Max(hi.y, point.y), Mathf.Max(hi.z, point.z)));
-        }
     }
 
     public struct Ray
@@ -84,7 +77,6 @@ namespace UnityEngine
         public Vector3 origin => m_Origin;
         public Vector3 direction => m_Direction;
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
     }
 
     // Points p on the plane satisfy Dot(normal, p) + distance == 0.

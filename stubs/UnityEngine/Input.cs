@@ -23,8 +23,7 @@ namespace UnityEngine
         static readonly List<Touch> current = new List<Touch>();
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pendingKeysUp = new HashSet<KeyCode>();
-        static Vector3 mouse;
-        static bool mouseDown, mouseUp, mouseHeld;
+        static bool mouseDown;
 
         static Input()
         {
@@ -33,7 +32,7 @@ namespace UnityEngine
                 current.Clear();
                 keysUp.Clear();
                 pendingKeysUp.Clear();
-                mouseDown = mouseUp = mouseHeld = false;
+                mouseDown = false;
                 acceleration = new Vector3(0f, 0f, -1f);
             });
         }
@@ -51,24 +50,9 @@ namespace UnityEngine
             return current[index];
         }
 
-        public static Vector3 mousePosition
-        {
-            get { return mouse; }
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && mouseDown;
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && mouseHeld;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && mouseUp;
         }
 
         public static bool GetKeyUp(KeyCode key)
@@ -83,8 +67,7 @@ namespace UnityEngine
             current.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
             if (current.Count == 1)
             {
-                mouse = position;
-                mouseDown = mouseHeld = true;
+                mouseDown = true;
             }
         }
 
@@ -100,10 +83,6 @@ namespace UnityEngine
                 touch.phase = TouchPhase.Moved;
             }
             current[i] = touch;
-            if (i == 0)
-            {
-                mouse = position;
-            }
         }
 
         /// <summary>Lifts a finger; the next frame sees it Ended, the one after no longer. // host hook</summary>
@@ -114,11 +93,6 @@ namespace UnityEngine
             touch.phase = TouchPhase.Ended;
             touch.deltaPosition = Vector2.zero;
             current[i] = touch;
-            if (i == 0)
-            {
-                mouseUp = true;
-                mouseHeld = false;
-            }
         }
 
         /// <summary>Releases a key (Escape is the device's back button) for the next frame. // host hook</summary>
@@ -144,7 +118,7 @@ namespace UnityEngine
                 touch.deltaPosition = Vector2.zero;
                 current[i] = touch;
             }
-            mouseDown = mouseUp = false;
+            mouseDown = false;
             keysUp.Clear();
         }
     }

@@ -29,13 +29,10 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
-        // Round uses banker's rounding (half to even), as Unity.
-        public static float Ceil(float f) => (float)System.Math.Ceiling(f);
         public static float Floor(float f) => (float)System.Math.Floor(f);
+        // Round uses banker's rounding (half to even), as Unity.
         public static float Round(float f) => (float)System.Math.Round(f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
-        public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        public static int RoundToInt(float f) => (int)System.Math.Round(f);
 
         public static bool Approximately(float a, float b)
         {
@@ -60,27 +57,8 @@ namespace UnityEngine
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
 
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
 
         // Shortest signed difference in degrees, in (-180, 180].
         public static float DeltaAngle(float current, float target)
@@ -94,14 +72,6 @@ namespace UnityEngine
             if (Abs(target - current) <= maxDelta)
                 return target;
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta)
-                return target;
-            return MoveTowards(current, current + delta, maxDelta);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
@@ -194,18 +164,5 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = insideUnitSphere;
-                    float sqr = p.sqrMagnitude;
-                    if (sqr > 1e-4f)
-                        return p / (float)System.Math.Sqrt(sqr);
-                }
-            }
-        }
     }
 }

@@ -172,24 +172,6 @@ namespace UnityEngine
             return Normalized(new Quaternion(a.x * u + b.x * t, a.y * u + b.y * t, a.z * u + b.z * t, a.w * u + b.w * t));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            double d = Dot(a, b);
-            if (d < 0)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                d = -d;
-            }
-            if (d > 0.9995)
-                return Lerp(a, b, t);
-            double theta = Math.Acos(d);
-            double sin = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - t) * theta) / sin);
-            float wb = (float)(Math.Sin(t * theta) / sin);
-            return Normalized(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -279,19 +261,6 @@ namespace UnityEngine
             return m;
         }
 
-        // OpenGL-style projection (view space looks down -Z, clip z in -w..w); fov is vertical, in degrees.
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float f = 1f / (float)Math.Tan(fov * (Math.PI / 360.0));
-            var m = new Matrix4x4();
-            m.m00 = f / aspect;
-            m.m11 = f;
-            m.m22 = (zFar + zNear) / (zNear - zFar);
-            m.m23 = 2f * zFar * zNear / (zNear - zFar);
-            m.m32 = -1f;
-            return m;
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             var r = new Matrix4x4();
@@ -303,30 +272,12 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float px = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float py = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float pz = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float pw = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            pw = 1f / pw;
-            return new Vector3(px * pw, py * pw, pz * pw);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
         }
 
         // General inverse by Gauss-Jordan elimination in double; a singular matrix gives all zeros.

@@ -120,11 +120,6 @@ namespace UnityEngine
             return localToWorldMatrix.MultiplyPoint3x4(point);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(point);
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];

@@ -48,7 +48,6 @@ namespace UnityEngine.UI
     {
         string textValue = "";
         Font textFont;
-        int size = 14;
 
         public virtual string text
         {
@@ -61,18 +60,11 @@ namespace UnityEngine.UI
             get { return textFont; }
             set { textFont = value; }
         }
-
-        public int fontSize
-        {
-            get { return size; }
-            set { size = value; }
-        }
     }
 
     public class Image : Graphic
     {
         Sprite imageSprite;
-        float fill = 1f;
 
         public Sprite sprite
         {
@@ -80,11 +72,6 @@ namespace UnityEngine.UI
             set { imageSprite = value; }
         }
 
-        public float fillAmount
-        {
-            get { return fill; }
-            set { fill = Mathf.Clamp01(value); }
-        }
     }
 
     public class Selectable : Behaviour
