@@ -227,6 +227,8 @@ public class CourseSelectionTests : EngineTest
 	}
 
 	/// <summary>Saves as the editor does: each asset in its wrapper, the spawn first.</summary>
+	private static int savedCourses;
+
 	private static void SaveCourse(string path, int targetTime, params (string asset, Vector3 position, float yaw)[] obstacles)
 	{
 		Obstacles();
@@ -243,6 +245,8 @@ public class CourseSelectionTests : EngineTest
 			placed.LoadAsset();
 		}
 		Assert.Equal(CourseData.SaveResult.SUCCESS, new CourseData(path).Save(root, targetTime, obstacles.Length));
+		// Files saved within one clock tick share a creation time; the list orders by it.
+		File.SetCreationTime(path, System.DateTime.Now.AddMinutes(savedCourses++ - 100));
 		Object.DestroyImmediate(root);
 		GamePlayData.IsEditor = false;
 	}
