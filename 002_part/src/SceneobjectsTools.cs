@@ -183,6 +183,7 @@ public class SceneObjectsTools : InputListener
         // The object's screen position is the pivot. The angle swept by the pointer around it
         // since the last frame is added to the Y rotation.
         Vector3 rotScreenPos = Camera.main.WorldToScreenPoint(CurrentSelected.transform.position);
+        rotScreenPos.z = 0;
 
         Vector3 currentNormal = (rotScreenPos - input.ScreenPosition).normalized;
         Vector3 previousNormal = (rotScreenPos - previousPressScreenPosition).normalized;
@@ -512,6 +513,7 @@ public class SceneObjectsTools : InputListener
     {
         currentValidInputID = input.InputID;
         currentPressed = sceneObj;
+        movementToolPressOffset = Vector3.zero;
         SelectSceneObj(sceneObj);
     }
 

@@ -30,9 +30,13 @@ public class EditorTests : EngineTest
 		Assert.False(Main.UndoButton.interactable);
 
 		Place(FenceItem, new Vector3(0, 0, 4));
+		// Grabbed off its centre, the fence keeps its offset to the finger; a new item does not.
+		Drag(0, At(new Vector3(0.8f, 0, 4)), At(new Vector3(2.8f, 0, 3)));
+		Near(new Vector3(2, 0, 3), Root.GetChild(0).position);
 		Place(SpawnItem, new Vector3(0, 0, -8));
 		Assert.True(Main.UndoButton.interactable);
 		Assert.NotNull(Root.GetChild(0).GetComponentInChildren<PlayerSpawn>());
+		Near(new Vector3(0, 0, -8), Root.GetChild(0).position);
 		Assert.Equal(0, Tools.LastOrderedObstacle);
 		Place(SpawnItem, new Vector3(5, 0, -8));
 		Assert.Equal(2, Root.childCount);
@@ -59,7 +63,8 @@ public class EditorTests : EngineTest
 
 		menu.OnRotateClicked();
 		Turn(fence.transform.position);
-		Assert.InRange(fence.transform.eulerAngles.y, 280f, 340f);
+		// The finger sweeps from atan(10 / 30) to 100 degrees around the fence on the screen.
+		Assert.Equal(260 + Mathf.Atan2(10, 30) * Mathf.Rad2Deg, fence.transform.eulerAngles.y, 1);
 		Click(Main.UndoButton);
 		Assert.Equal(0, fence.transform.eulerAngles.y, 3);
 		Click(Main.UndoButton);
