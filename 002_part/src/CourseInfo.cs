@@ -240,7 +240,7 @@ public class CourseInfo : MonoBehaviour
 
 		if(result == cancelButton)
 		{
-			GameData.SetCourseUserStats(FilePath, -1, -1, -1, false);
+			GameData.DeleteCourseStats(FilePath);
 			courseSelectionLogic.EditCourse(this);
 		}
 	}

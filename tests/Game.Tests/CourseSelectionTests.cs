@@ -159,8 +159,8 @@ public class CourseSelectionTests : EngineTest
 		Assert.Equal("Editor(Clone)", Shows);
 		Assert.Equal("Played", GamePlayData.SavedUserFileName);
 		Assert.Equal(2, BasicSceneLogic.SceneObjectsCount);
-		GameData.GetCourseUserStats(played, out float time, out float record, out _, out _, out _, out _);
-		Assert.Equal(new[] { -1f, -1f }, new[] { time, record });
+		GameData.GetCourseUserStats(played, out float time, out float record, out int stars, out int recordStars, out _, out _);
+		Assert.Equal(new[] { -1f, -1f, -1f, -1f }, new[] { time, record, stars, recordStars });
 	}
 
 	[Fact]
