@@ -67,8 +67,10 @@ public class StoreTests : EngineTest
 		Assert.Equal(Vector3.one, counter.sizeAnimation.MyRectTransform.localScale);
 
 		Assert.False(IngameStore.AddCoins(-31));
+		Assert.False(IngameStore.RemoveCoins(31));
 		Assert.Equal(30, IngameStore.coins);
-		Assert.True(IngameStore.AddCoins(-30));
+		Assert.True(IngameStore.RemoveCoins(20));
+		Assert.True(IngameStore.AddCoins(-10));
 		Run(0.5f);
 		Assert.Equal(0, IngameStore.coins);
 		Assert.Equal("0", counter.cointCountText.text);

@@ -662,7 +662,7 @@ namespace Store {
 		}
 
 		public static bool RemoveCoins(int _value) {
-			if (_value < 0 && coins - _value < 0) {
+			if (_value > 0 && coins - _value < 0) {
 				return false;
 			}
 			coins -= _value;
