@@ -145,9 +145,11 @@ public class PlayerController : MonoBehaviour
 			HAnimator.SetTurn(turn);
 			HAnimator.SetBrake(move < 0f);
 
-			if (jump && lookAhead.FacingObstacle != null)
+			// A jump starts only towards the obstacle's forward, its jump direction.
+			Obstacle facingObstacle = lookAhead.FacingObstacle;
+			if (jump && facingObstacle != null && Vector3.Dot(transform.forward, facingObstacle.transform.forward) >= facingObstacle.MinAllowedDot)
 			{
-				StartJump(lookAhead.FacingObstacle.jumpData);
+				StartJump(facingObstacle.jumpData);
 			}
 		}
 

@@ -63,19 +63,19 @@ public class RideTests : EngineTest
 	}
 
 	[Fact]
-	public void ARideThatKnocksABarDownWithALateJumpAndRidesThroughTheWaterCostsFourPointsEachAndOneStar()
+	public void ARideThatKnocksABarDownWithALateJumpRidesThroughTheWaterAndCannotJumpAFenceFromBehindCostsFourPointsEachAndOneStar()
 	{
-		BuildScene(null, false, 30, "Spawn", 0, "Fence", 12, "Water", 32);
+		BuildScene(null, false, 30, "Spawn", 0, "Fence", 12, "Water", 32, "Fence", new Vector2(48, 180));
 		Run(0.1f);
 		main.StartGame();
 		Run(4.1f);
 		Transform bar = BasicSceneLogic.ObstacleRoot.GetComponentInChildren<ObstaclePiece>().transform;
-		Ride(new float?[] { 1.15f, null }, () => bar.position.y < 0.5f && main.courseManager.courseErrors.TotalErrors == 0);
+		Ride(new float?[] { 1.15f, null, 0.5f }, () => bar.position.y < 0.5f && main.courseManager.courseErrors.TotalErrors == 0);
 
-		Assert.Equal(2, main.courseManager.courseErrors.ObstaclePiecesDropped);
-		Assert.Equal("8", main.courseManager.courseErrors.errorsCounter.text);
+		Assert.Equal(3, main.courseManager.courseErrors.ObstaclePiecesDropped);
+		Assert.Equal("12", main.courseManager.courseErrors.errorsCounter.text);
 		Run(2);
-		Assert.Equal("8", endWindow.errorPointsText.text);
+		Assert.Equal("12", endWindow.errorPointsText.text);
 		Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(endWindow.starsAnimation.stars, star => star.activeSelf));
 		Assert.Equal(1, Cheer());
 		Assert.Equal("1", endWindow.coinsText.text);
@@ -214,21 +214,25 @@ public class RideTests : EngineTest
 	/// <summary>
 	/// Holds the move input and gives the jump input at each obstacle where the jump indicator shows
 	/// the take-off point at that obstacle's share of the jump distances (0 furthest, 1 closest;
-	/// null: no jump), until an end window opens; seen is checked each frame and must hold once.
+	/// null: no jump) once, until an end window opens; seen is checked each frame and must hold once.
 	/// </summary>
 	void Ride(float?[] takeOffs, System.Func<bool> seen = null)
 	{
 		PlayerController player = main.Player;
 		ObstacleLookAhead lookAhead = player.GetComponentInChildren<ObstacleLookAhead>();
 		bool wasSeen = seen == null;
+		Obstacle pressedAt = null;
 		main.GameController.ExternalMove();
 		for (int frame = 0; frame < 60 * 20 && !endWindow.IsOpen && !main.targetTimeWindow.IsOpen; frame++)
 		{
+			// The indicator follows an obstacle from the step after the look-ahead first faces it.
+			Obstacle facedBefore = lookAhead.FacingObstacle;
 			Run(1f / 60f);
 			wasSeen |= seen != null && seen();
 			float? takeOff = course.NextObstacle != null ? takeOffs[course.NextObstacle.jumpOrder] : null;
-			if (takeOff != null && player.HAnimator.IsLanded && lookAhead.FacingObstacle != null && lookAhead.FacingObstacle == course.NextObstacle && JumpIndicator.Value >= takeOff)
+			if (takeOff != null && player.HAnimator.IsLanded && facedBefore != null && facedBefore == course.NextObstacle && lookAhead.FacingObstacle == facedBefore && JumpIndicator.Value >= takeOff && pressedAt != facedBefore)
 			{
+				pressedAt = course.NextObstacle;
 				Color shown = Object.FindObjectOfType<JumpIndicator>().marker.GetComponent<Renderer>().sharedMaterial.color;
 				Assert.Equal((takeOff < 0 ? Color.yellow : takeOff <= 1 ? Color.green : Color.red).g, shown.g);
 				main.GameController.ExternalJump(true);
@@ -417,7 +421,7 @@ public class RideTests : EngineTest
 		return Prefab<Transform>("Test/Playable", root).gameObject;
 	}
 
-	/// <summary>The course as CourseData reads it: per object its asset name and its place on the z axis.</summary>
+	/// <summary>The course as CourseData reads it: per object its asset name and its place on the z axis, or its place and turn as a Vector2.</summary>
 	static byte[] CourseBytes(int targetTime, object[] objects)
 	{
 		MemoryStream stream = new MemoryStream();
@@ -427,7 +431,8 @@ public class RideTests : EngineTest
 		for (int i = 0; i < objects.Length; i += 2)
 		{
 			writer.Write((string)objects[i]);
-			foreach (float value in new[] { 0f, 0f, System.Convert.ToSingle(objects[i + 1]), 0f, 0f, 0f })
+			Vector2 place = objects[i + 1] is Vector2 turned ? turned : new Vector2(System.Convert.ToSingle(objects[i + 1]), 0);
+			foreach (float value in new[] { 0f, 0f, place.x, 0f, place.y, 0f })
 			{
 				writer.Write(value);
 			}
