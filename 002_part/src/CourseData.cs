@@ -44,10 +44,10 @@ public class CourseData
     assetCount = 0;
     Stream dataStream = null;
 
-    if (!File.Exists(filePath))
+    if (isUser && !File.Exists(filePath))
       return false;
 
-    if (GamePlayData.IsUserCourse)
+    if (isUser)
     {
       try
       {
@@ -70,7 +70,7 @@ public class CourseData
     if (dataStream == null)
       return false;
 
-    // The stream and reader are not closed here.
+    // Closing the reader closes the stream too.
     BinaryReader br = new BinaryReader(dataStream);
 
     try
@@ -81,6 +81,10 @@ public class CourseData
     {
       Debug.LogError(ex);
       return false;
+    }
+    finally
+    {
+      br.Close();
     }
 
     return true;
@@ -271,7 +275,9 @@ public class CourseData
     bw.Flush();
     bw.Close();
 
+    // Set back to null, as after loading, so a later LoadRawData opens the file again.
     dataStream.Close();
+    dataStream = null;
 
     return CourseData.SaveResult.SUCCESS;
   }

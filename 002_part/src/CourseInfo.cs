@@ -139,9 +139,8 @@ public class CourseInfo : MonoBehaviour
 	public void SetDifficultyBar(int referenceAssetCount)
 	{
 		// Normalised so the course with the most assets fills the bar, for example 11 assets
-		// against a reference of 21 gives 10 / 20 = 0.5. With a reference of 1 the divisor is
-		// zero.
-		difficultyScrollBar.size = (float)(AssetCount - 1) / (referenceAssetCount - 1);
+		// against a reference of 21 gives 10 / 20 = 0.5. With a reference of 1 the bar is empty.
+		difficultyScrollBar.size = (float)(AssetCount - 1) / Mathf.Max(referenceAssetCount - 1, 1);
 	}
 
 	public void UpdateCourseIndex()

@@ -55,8 +55,8 @@ public static class GameData
 		// With no record yet, any error count counts as a record.
 		int int2 = PlayerPrefs.GetInt(key2, int.MaxValue);
 		// The unlock count rises only the first time a non-user course is finished with at least
-		// one star.
-		if (@int < 0 && !isUser && starCount > 0)
+		// one star, so a record of 0 stars still counts as never.
+		if (@int < 1 && !isUser && starCount > 0)
 		{
 			int int3 = PlayerPrefs.GetInt("unlockedCount", 0);
 			PlayerPrefs.SetInt("unlockedCount", int3 + 1);

@@ -182,9 +182,8 @@ public class CourseSelectionTests : EngineTest
 	public void CourseDataReadsBackWhatItWroteAndCopesWithShortAndBrokenFiles()
 	{
 		string path = Paris("Round");
-		SaveCourse(path, 42, ("Oxer", new Vector3(-3.5f, 0.25f, 18), 45));
+		CourseData data = SaveCourse(path, 42, ("Oxer", new Vector3(-3.5f, 0.25f, 18), 45));
 		GamePlayData.IsUserCourse = true;
-		CourseData data = new CourseData(path);
 
 		Assert.True(data.LoadRawData());
 		Assert.Equal(42, data.CompletionTimeTarget);
@@ -199,6 +198,11 @@ public class CourseSelectionTests : EngineTest
 		Assert.Equal(-1, data.LastOrderedObstacleIndex);
 		File.WriteAllBytes(path, bytes.Take(20).ToArray());
 		Assert.False(data.LoadRawData());
+
+		Assert.True(CourseData.TryGetAssetCount("Courses/Paris/2_A_Parcours3", false, out int count));
+		Assert.Equal(4, count);
+		Assert.True(CourseData.TryGetAssetCount(path, true, out count));
+		Assert.Equal(2, count);
 	}
 
 	[Fact]
@@ -215,6 +219,8 @@ public class CourseSelectionTests : EngineTest
 		AssertStats(Tutorial, 10f, 40f, 1, 3, 2, 5);
 		Assert.Equal(1, GameData.GetTotalUnlockedCourses());
 
+		GameData.SetCourseUserStats(Second, 35f, 0, 1);
+		Assert.Equal(1, GameData.GetTotalUnlockedCourses());
 		GameData.SetCourseUserStats(Second, 30f, 1, 1);
 		GameData.SetCourseUserStats("user", 30f, 3, 0, true);
 		Assert.Equal(2, GameData.GetTotalUnlockedCourses());
@@ -229,7 +235,7 @@ public class CourseSelectionTests : EngineTest
 	/// <summary>Saves as the editor does: each asset in its wrapper, the spawn first.</summary>
 	private static int savedCourses;
 
-	private static void SaveCourse(string path, int targetTime, params (string asset, Vector3 position, float yaw)[] obstacles)
+	private static CourseData SaveCourse(string path, int targetTime, params (string asset, Vector3 position, float yaw)[] obstacles)
 	{
 		Obstacles();
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -244,11 +250,13 @@ public class CourseSelectionTests : EngineTest
 			placed.MyAsset = Resources.Load<EditorObjectAsset>("Obstacles/" + o.asset);
 			placed.LoadAsset();
 		}
-		Assert.Equal(CourseData.SaveResult.SUCCESS, new CourseData(path).Save(root, targetTime, obstacles.Length));
+		CourseData course = new CourseData(path);
+		Assert.Equal(CourseData.SaveResult.SUCCESS, course.Save(root, targetTime, obstacles.Length));
 		// Files saved within one clock tick share a creation time; the list orders by it.
 		File.SetCreationTime(path, System.DateTime.Now.AddMinutes(savedCourses++ - 100));
 		Object.DestroyImmediate(root);
 		GamePlayData.IsEditor = false;
+		return course;
 	}
 
 	private string Paris(string course)
