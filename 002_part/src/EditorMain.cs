@@ -147,9 +147,9 @@ public class EditorMain : MonoBehaviour
 
   private void BeforeCommandAddedCallback()
   {
-    // A new command at or after the saved position drops the redo branch that held the saved
-    // state, so the saved marker is cleared.
-    if (EditorCommands.CurrentCommandIndex >= saveCommandIndex)
+    // A new command made while the saved state is undone drops the redo branch that held it, so
+    // the saved marker is cleared.
+    if (EditorCommands.CurrentCommandIndex > saveCommandIndex)
     {
       ResetValidSaveCommand();
     }

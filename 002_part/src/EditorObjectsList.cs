@@ -8,7 +8,7 @@ public class EditorObjectsList : MonoBehaviour
 {
     public Transform listParent;
     public const string resourcesPath = "ItemsLists/";
-    private UiEditorObject[] uiEditorObjects;
+    private UiEditorObject[] uiEditorObjects = new UiEditorObject[0];
 
     public UIWindow animationWindowComponent;
 
@@ -51,8 +51,9 @@ public class EditorObjectsList : MonoBehaviour
     void OnAssetOperation(EditorObjectAsset asset)
     {
         // GetUIObject returns null when the location list has no PlayerSpawn entry.
-        if (asset is PlayerSpawn)
-            GetUIObject(asset).SetLocked(BasicSceneLogic.GetSceneCount(asset) > 0);
+        UiEditorObject uiObject = asset is PlayerSpawn ? GetUIObject(asset) : null;
+        if (uiObject != null)
+            uiObject.SetLocked(BasicSceneLogic.GetSceneCount(asset) > 0);
     }
 
     public UiEditorObject GetUIObject(EditorObjectAsset asset)

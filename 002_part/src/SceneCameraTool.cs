@@ -36,7 +36,7 @@ public class SceneCameraTool : InputListener
             {
                 // The first change above the threshold is dropped and only turns zooming on, so
                 // the camera does not jump by the distance used to get past it.
-                if (Mathf.Abs(diff) > cameraZoomThreshold * screenDiagonal)
+                if (Mathf.Abs(diff) > cameraZoomThreshold)
                 {
                     diff = 0f;
                     zooming = true;
@@ -97,10 +97,9 @@ public class SceneCameraTool : InputListener
                 delta = prevMoveScreenPosition - input.ScreenPosition;
                 if (!isHandling)
                 {
-                    // Panning starts only after the finger moves past the threshold, which is
-                    // scaled by screen height; the first step is set to zero so the camera does
-                    // not jump.
-                    if (delta.magnitude > cameraMoveThreshold * Screen.height)
+                    // Panning starts only after the finger moves past the threshold in pixels; the
+                    // first step is set to zero so the camera does not jump.
+                    if (delta.magnitude > cameraMoveThreshold)
                     {
                         delta.x = 0;
                         delta.y = 0;

@@ -33,7 +33,7 @@ public class SelectionMarker : MonoBehaviour
         bool sameColor = Mathf.Approximately(wishedSelectedColor.r, currentColor.r) && Mathf.Approximately(wishedSelectedColor.g, currentColor.g) && Mathf.Approximately(wishedSelectedColor.b, currentColor.b);
         if(sameColor)
         {
-            SelectedMarkerSpriteRenderer.color = currentColor = wishedSelectedColor;
+            SelectedMarkerSpriteRenderer.color = currentColor = new Color(wishedSelectedColor.r, wishedSelectedColor.g, wishedSelectedColor.b, currentColor.a);
             // Disabling stops per-frame work. SetSelectedColor enables the component again.
             enabled = false;
         }

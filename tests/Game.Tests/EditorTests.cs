@@ -148,6 +148,9 @@ public class EditorTests : EngineTest
 		Assert.Equal(2, line.positionCount);
 		Click(Main.RedoButton);
 		Assert.Equal("2", Marker(2).orderNumberMarkerText.text);
+		// The marker colour eases to the order colour; its alpha, the default's 0 here, is left to the fader.
+		Run(0.5f);
+		Assert.Equal(0f, Marker(2).SelectedMarkerSpriteRenderer.color.a);
 
 		Main.OnExitFromObstacleOrderModeClicked();
 		Run(1.5f);
@@ -204,6 +207,8 @@ public class EditorTests : EngineTest
 		Tap(new Vector3(0, 1, 0));
 		Assert.True(Valid(Main.isOrderedStateImage));
 		Assert.False(Valid(Main.isSavedStateImage));
+		Click(Main.UndoButton);
+		Assert.True(Valid(Main.isSavedStateImage));
 	}
 
 	[Fact]
@@ -275,9 +280,14 @@ public class EditorTests : EngineTest
 		Click(window.confirmButton);
 		Assert.Equal(ridden, Load("Ride").CompletionTimeTarget);
 
+		// An item list without a start point entry still opens the editor on a course with one.
+		Prefab("ItemsLists/Paris", go => Item<UiEditorObject>(go.transform, Resources.Load<GameObject>("Assets/Fence"), FenceItem.y));
+		List<string> exceptions = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
 		scene.OnReturnButtonClicked();
 		Frame();
 		Assert.True(Valid(Main.isTimedStateImage));
+		Assert.Empty(exceptions);
 		Click(Main.saveButton);
 		Assert.Equal("Save", Popup().buttonOkText.text);
 		Click(Popup().buttonOk);
@@ -440,8 +450,6 @@ public class EditorTests : EngineTest
 		SceneObjectsTools sceneTools = tools.AddComponent<SceneObjectsTools>();
 		SceneCameraTool cameraTool = tools.AddComponent<SceneCameraTool>();
 		cameraTool.CamHandler = camHandler;
-		cameraTool.cameraMoveThreshold = 0.02f;
-		cameraTool.cameraZoomThreshold = 0.005f;
 		input.listeners = new InputListener[] { listTools, sceneTools, cameraTool };
 
 		EditorObjectsList list = tools.AddComponent<EditorObjectsList>();
