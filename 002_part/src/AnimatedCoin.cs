@@ -221,18 +221,17 @@ public class AnimatedCoin : MonoBehaviour
     }
 
     /// <summary>
-    /// The same time value is used as the lerp factor in both halves. The second half therefore
-    /// starts near the middle-to-end blend at 0.5, not at the middle scale.
+    /// Each half runs its own lerp from 0 to 1, so the middle scale is reached at 0.5.
     /// </summary>
     private void ScaleAnimationUpdate(float currentTime)
     {        
         if(currentTime < 0.5f)
         {
-            coinImage.transform.localScale = Vector3.Lerp(scaleOnBegin, scaleOnMiddle, currentTime);
+            coinImage.transform.localScale = Vector3.Lerp(scaleOnBegin, scaleOnMiddle, currentTime * 2f);
         }
         else
         {
-            coinImage.transform.localScale = Vector3.Lerp(scaleOnMiddle, scaleOnEnd, currentTime);
+            coinImage.transform.localScale = Vector3.Lerp(scaleOnMiddle, scaleOnEnd, (currentTime - 0.5f) * 2f);
         }
     }
 }

@@ -175,9 +175,10 @@ public class MainLogic : MonoBehaviour
 		if (Player != null)
 		{
 			FollowCamera.SetControlOptions(null, null);
-			// Destroy is deferred to the end of the frame, so Player still tests non-null just
-			// after, and the spawn branch below is skipped on this call.
+			// Destroy is deferred to the end of the frame, so Player is cleared for the spawn
+			// branch below.
 			GameObject.Destroy(Player.gameObject);
+			Player = null;
 		}
 			
 		if (Player == null && courseManager.playerSpawn != null)

@@ -33,8 +33,10 @@ public class Obstacle : EditorObjectAsset
 
 	void Awake()
 	{
-		// Raises the arrow slightly each time Awake runs; this adds up if Awake runs again.
-		arrow.transform.localPosition += Vector3.up * 0.025f;
+		// Raises the arrow slightly, in play only, so edit-mode Awakes do not add up in the saved
+		// prefab.
+		if (Application.isPlaying)
+			arrow.transform.localPosition += Vector3.up * 0.025f;
 		HideUserInterface();
 	}
 

@@ -78,7 +78,7 @@ public class ObstacleLookAhead : MonoBehaviour
 			}
 		}
 		
-		if (FacingObstacle != null && FacingObstacle == ObstacleCourse.Instance.NextObstacle)
+		if (FacingObstacle != null && ObstacleCourse.Instance != null && FacingObstacle == ObstacleCourse.Instance.NextObstacle)
 		{
 			float closestJumpPoint = FacingObstacle.jumpData.closestJumpDistance;
 			float furthestJumpPoint = FacingObstacle.jumpData.furthestJumpDistance;

@@ -689,7 +689,8 @@ public class PlayerCamera : MonoBehaviour, IPlayerCamera
         {
             if (itr.collider.transform.IsChildOf(CamSettings.ParentTarget) == false)
             {
-                if ((itr.distance / Mathf.Sqrt(2.0f)) < (resultDist / Mathf.Sqrt(2.0f)))
+                // resultDist is already scaled once a hit is taken.
+                if ((itr.distance / Mathf.Sqrt(2.0f)) < Mathf.Min(resultDist, CamSettings.MaxDistance / Mathf.Sqrt(2.0f)))
                 {
                     resultDist = itr.distance / Mathf.Sqrt(2.0f);
                 }

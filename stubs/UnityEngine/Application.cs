@@ -97,6 +97,11 @@ namespace UnityEngine
             get { return false; }
         }
 
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.Android; }

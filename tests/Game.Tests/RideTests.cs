@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Store;
@@ -24,8 +25,11 @@ public class RideTests : EngineTest
 		Assert.False(obstacles[1].arrow.activeSelf);
 		Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(sceneObjects, o => o.goalObject.activeSelf));
 
+		// A horse left in the scene makes way for a new one at the spawn.
+		GameObject left = Object.Instantiate(Resources.Load<GameObject>("Test/Horse"));
 		main.StartGame();
 		PlayerController player = main.Player;
+		Assert.NotSame(left, player.gameObject);
 		main.GameController.ExternalMove();
 		Run(2.5f);
 		Assert.Equal("2", main.countdowner.countdownText.text);
@@ -102,6 +106,23 @@ public class RideTests : EngineTest
 		Assert.Equal(-1, Cheer());
 		scene.OnReturnButtonClicked();
 		Assert.Equal("Editor(Clone)", Current());
+	}
+
+	[Fact]
+	public void AHorseFacingAnObstacleOutsideACourseSeesItWithoutAnError()
+	{
+		List<string> exceptions = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+		Box("Ground", new GameObject().transform, Vector3.down * 0.5f, new Vector3(400, 1, 400), ObstacleCourse.groundLayer);
+		ObstaclePrefab("Fence", false);
+		Obstacle fence = Object.Instantiate(Resources.Load<GameObject>("Test/Fence")).GetComponent<Obstacle>();
+		fence.transform.position = new Vector3(0, 0, 5);
+		PlayerController horse = Object.Instantiate(HorsePrefab());
+		horse.enabled = false;
+		ObstacleLookAhead lookAhead = horse.GetComponentInChildren<ObstacleLookAhead>();
+		Run(0.1f);
+		Assert.Same(fence, lookAhead.FacingObstacle);
+		Assert.Empty(exceptions);
 	}
 
 	[Theory]
