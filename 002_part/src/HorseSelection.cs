@@ -112,6 +112,7 @@ public class HorseSelection : InputListener
     private void OnDestroy()
     {
         swipeSensor.Swiped -= OnSwiped;
+        Store.IngameStore.PurchaseCallback -= OnPurchased;
     }
 
     HorseData GetHorseData(Vector3 screenPosition)

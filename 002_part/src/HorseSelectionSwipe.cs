@@ -112,6 +112,8 @@ public class HorseSelectionSwipe : InputListener
                     // horse.
                     Swiped(currentRelativeDeltaMove < 0);
                 }
+                // Spent on this swipe, so a following tap does not fire another.
+                currentRelativeDeltaMove = 0;
             }
             return true;
         }

@@ -41,7 +41,10 @@ public class HorseTests : EngineTest
 		Swipe(0.3f);
 		Swipe(0.3f);
 		Assert.Equal("0 Bay False False True True False", Carousel());
-		Swipe(-0.3f);
+		// A tap just after a swipe is no second swipe.
+		Vector2 c = Centre();
+		Drag(c, c - new Vector2(30, 0), c - new Vector2(30 + 0.3f * Screen.width, 0));
+		Tap(new Vector2(10, 10));
 		Assert.Equal(1, Index());
 	}
 
