@@ -63,7 +63,7 @@ public class FontManager : MonoBehaviour
 		}
 
 		// Fonts are replaced only when an id matches. Without a match the previous fonts stay, and
-		// on first use they are null.
+		// on first use they are null and nothing is prepared.
 		activeSet = 0;
 
 		for (int i = 0; i < instance.fontsets.Length; i++)
@@ -75,6 +75,12 @@ public class FontManager : MonoBehaviour
 				fontCounter = instance.fontsets[i].fontCounter;
 				break;
 			}
+		}
+
+		if (fontStd == null)
+		{
+			Debug.LogError("FontManager Init(): no fontset for " + fontID);
+			return;
 		}
 
 		// Puts every loca character plus the digits into the font textures, so the glyphs exist

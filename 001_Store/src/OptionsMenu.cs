@@ -71,8 +71,8 @@ public class OptionsMenu : MonoBehaviour
 	public static void ShowPolicy()
 	{
 		// Any locale containing "de", such as "de" or "de-at", opens the German policy page. Every
-		// other locale opens the English one.
-		Application.OpenURL(LocaManager.activeLocale.Contains("de") ? urlPolicyDE : urlPolicy);
+		// other locale, or none, opens the English one.
+		Application.OpenURL(LocaManager.activeLocale != null && LocaManager.activeLocale.Contains("de") ? urlPolicyDE : urlPolicy);
 
 		if (onButtonClickCallback != null)
 		{

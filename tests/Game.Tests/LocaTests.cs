@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -41,6 +42,21 @@ public class LocaTests : EngineTest
 		Assert.Empty(used.Except(latin.fontBold.RequestedCharacters));
 		Assert.Empty("0123456789".Except(latin.fontCounter.RequestedCharacters));
 		Assert.Empty(other.fontStd.RequestedCharacters);
+	}
+
+	[Fact]
+	public void AFontIdWithoutAFontSetLeavesTheFontsUnsetWithoutAnException()
+	{
+		List<LogType> logs = new List<LogType>();
+		Application.logMessageReceived += (text, stack, type) => logs.Add(type);
+		GameObject fonts = Inactive("FontManager");
+		fonts.AddComponent<FontManager>().fontsets = new[] { new FontSet { id = "other", fontStd = new Font("o"), fontBold = new Font("o"), fontCounter = new Font("o") } };
+		fonts.SetActive(true);
+
+		Boot("de_AT.UTF-8");
+
+		Assert.Null(FontManager.GetFont(FontType.standard));
+		Assert.DoesNotContain(LogType.Exception, logs);
 	}
 
 	[Theory]

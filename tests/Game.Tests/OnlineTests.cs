@@ -121,10 +121,12 @@ public class OnlineTests : EngineTest
 	}
 
 	[Theory]
-	[InlineData("de_AT.UTF-8", "http://www.publisher.example/de/datenschutz/")]
-	[InlineData("en_US.UTF-8", "http://www.publisher.example/en/privacy-policy/")]
-	public void OptionsMenuSlidesItsStartButtonAndOpensThePolicyOfTheLocale(string lang, string url)
+	[InlineData("de_AT.UTF-8", "http://www.publisher.example/de/datenschutz/", "xml/loca_")]
+	[InlineData("en_US.UTF-8", "http://www.publisher.example/en/privacy-policy/", "xml/loca_")]
+	[InlineData("de_AT.UTF-8", "http://www.publisher.example/en/privacy-policy/", "xml/missing_")]
+	public void OptionsMenuSlidesItsStartButtonAndOpensThePolicyOfTheLocale(string lang, string url, string locaFiles)
 	{
+		LocaManager.baseFileName = locaFiles;
 		string before = Environment.GetEnvironmentVariable("LANG");
 		Environment.SetEnvironmentVariable("LANG", lang);
 		new GameObject("LocaManager").AddComponent<LocaManager>();
