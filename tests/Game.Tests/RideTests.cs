@@ -113,7 +113,6 @@ public class RideTests : EngineTest
 	{
 		List<string> exceptions = new List<string>();
 		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Box("Ground", new GameObject().transform, Vector3.down * 0.5f, new Vector3(400, 1, 400), ObstacleCourse.groundLayer);
 		ObstaclePrefab("Fence", false);
 		Obstacle fence = Object.Instantiate(Resources.Load<GameObject>("Test/Fence")).GetComponent<Obstacle>();
 		fence.transform.position = new Vector3(0, 0, 5);
