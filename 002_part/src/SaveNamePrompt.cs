@@ -94,12 +94,10 @@ public class SaveNamePrompt : PopupWindow
 
     private void Save()
     {
-        const int success = 0;
         var errorCode = mainLogic.SaveScene(userFileName);
 
-        // The returned code is compared as an int, and 0 means success; on any other code the
-        // prompt stays open.
-        if((int)errorCode == success)
+        // On any result but success the prompt stays open.
+        if(errorCode == CourseData.SaveResult.SUCCESS)
         {
             pManager.ClosePopupWindow(PopupIdentifier);
 
