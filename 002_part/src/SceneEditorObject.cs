@@ -20,7 +20,7 @@ public class SceneEditorObject : EditorObject
         {
             // This is a copy under this transform; MyAsset is still the prefab, and events pass
             // the prefab so listeners can compare it with list entries.
-            EditorObjectAsset asset = (EditorObjectAsset)Instantiate(MyAsset, transform);
+            EditorObjectAsset asset = Instantiate(MyAsset, transform);
             asset.name = MyAsset.name;
             Rigidbody[] rbs = asset.GetComponentsInChildren<Rigidbody>();
             // Physics is switched off so placed objects stay where the editor puts them.
