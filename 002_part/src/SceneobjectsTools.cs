@@ -234,9 +234,9 @@ public class SceneObjectsTools : InputListener
                 obstacleOrderLine.SetPosition(i, BasicSceneLogic.ObstacleRoot.transform.GetChild(i).transform.position);
 
                 Transform lastT = BasicSceneLogic.ObstacleRoot.transform.GetChild(i);
-                Transform prevag = BasicSceneLogic.ObstacleRoot.transform.GetChild(i-1);
+                Transform prevT = BasicSceneLogic.ObstacleRoot.transform.GetChild(i-1);
 
-                totalDist += (lastT.transform.position - prevag.transform.position).magnitude;
+                totalDist += (lastT.transform.position - prevT.transform.position).magnitude;
             }
 
             float currentDist = 0;
