@@ -237,10 +237,10 @@ public class BasicSceneLogic : MonoBehaviour
 	public static CourseData.SaveResult SaveNewCourse(string name, int targetTime, int lastOrderedObstacle)
 	{
 		// For example, location "Paris" and name "MyRun" give "<persistentDataPath>/Paris/MyRun".
-		string text = string.Format("{0}/{1}/{2}", Application.persistentDataPath, GamePlayData.SelectedLocationName, name);
-		GamePlayData.SelectedCourseFilePath = text;
+		string filePath = string.Format("{0}/{1}/{2}", Application.persistentDataPath, GamePlayData.SelectedLocationName, name);
+		GamePlayData.SelectedCourseFilePath = filePath;
 		GamePlayData.SavedUserFileName = name;
-		instance.currentCourseData = new CourseData(text);
+		instance.currentCourseData = new CourseData(filePath);
 		instance.hasCourse = true;
 		return instance.currentCourseData.Save(instance.obstacleRoot, targetTime, lastOrderedObstacle);
 	}
