@@ -248,17 +248,17 @@ public class BasicSceneLogic : MonoBehaviour
 	public static int GetSceneCount(EditorObjectAsset asset)
 	{
 		SceneEditorObject[] componentsInChildren = ObstacleRoot.GetComponentsInChildren<SceneEditorObject>();
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
 			SceneEditorObject sceneEditorObject = componentsInChildren[i];
 			// Matches by asset name, so distinct assets that share a name are counted together.
 			if (sceneEditorObject.MyAsset.name.CompareTo(asset.name) == 0)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static void StopMusic()
