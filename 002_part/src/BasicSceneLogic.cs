@@ -288,8 +288,7 @@ public class BasicSceneLogic : MonoBehaviour
 		}
 		// Clears selection markers left from editing so none show during play.
 		SceneEditorObject[] componentsInChildren = ObstacleRoot.GetComponentsInChildren<SceneEditorObject>();
-		SceneEditorObject[] array = componentsInChildren;
-		foreach (SceneEditorObject sceneEditorObject in array)
+		foreach (SceneEditorObject sceneEditorObject in componentsInChildren)
 		{
 			sceneEditorObject.MarkerManager.SetSelected(false, false);
 		}
