@@ -22,7 +22,7 @@ public class HorseAnimator : MonoBehaviour
 
 	private int jumpTypeHash;
 
-	private int jumpAnimSpeed;
+	private int jumpAnimSpeedHash;
 
 	private int brakeHash;
 
@@ -57,7 +57,7 @@ public class HorseAnimator : MonoBehaviour
 		turnHash = Animator.StringToHash("Turn");
 		jumpHash = Animator.StringToHash("Jump");
 		jumpInterruptHash = Animator.StringToHash("InterruptJump");
-		jumpAnimSpeed = Animator.StringToHash("JumpAnimationSpeed");
+		jumpAnimSpeedHash = Animator.StringToHash("JumpAnimationSpeed");
 		jumpTypeHash = Animator.StringToHash("JumpType");
 		brakeHash = Animator.StringToHash("Brake");
 		courseEndIdleHash = Animator.StringToHash("courseendidle");
@@ -71,7 +71,7 @@ public class HorseAnimator : MonoBehaviour
 
 	public void SetJumpAnimationSpeed(float speed)
 	{
-		hAnimator.SetFloat(jumpAnimSpeed, speed);
+		hAnimator.SetFloat(jumpAnimSpeedHash, speed);
 	}
 
 	public void SetSpeed(float speed)
