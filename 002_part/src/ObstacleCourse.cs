@@ -187,7 +187,7 @@ public class ObstacleCourse : MonoBehaviour
 			{
 				starResult = 3;
 			}
-			else if ((float)courseErrors.ObstaclePiecesDropped / (float)(BasicSceneLogic.CurrentCourseData.CourseAssets.Length - 1) < 0.5f)
+			else if ((float)courseErrors.ObstaclePiecesDropped / (BasicSceneLogic.CurrentCourseData.CourseAssets.Length - 1) < 0.5f)
 			{
 				starResult = 2;
 			}
