@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CameraOptions;
 
 public class CameraAnimation : MonoBehaviour
 {
