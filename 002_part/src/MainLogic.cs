@@ -17,11 +17,6 @@ public class MainLogic : MonoBehaviour
 		get; private set;
 	}
 
-	/// <summary>
-	/// Sets up the course, shows the stored best time and closes all windows instantly before play.
-	/// In editor testing the game starts at once; otherwise the camera stays on the pre-start
-	/// target.
-	/// </summary>
 	public Controller GameController;
 	public PlayerCamera FollowCamera;
 	public Stopwatch stopWatch;
@@ -43,6 +38,11 @@ public class MainLogic : MonoBehaviour
 
 	public CourseTutorial[] courseTutorials;
 
+	/// <summary>
+	/// Sets up the course, shows the stored best time and closes all windows instantly before play.
+	/// In editor testing the game starts at once; otherwise the camera stays on the pre-start
+	/// target.
+	/// </summary>
 	void Start()
 	{
 		courseManager.BuildCourse();
