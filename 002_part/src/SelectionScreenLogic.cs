@@ -187,15 +187,15 @@ public class SelectionScreenLogic : MonoBehaviour
 
 	private void TryGrantPermissions()
 	{
-		List<string> list = new List<string>();
+		List<string> missingPermissions = new List<string>();
 		for (int i = 0; i < permissions.Length; i++)
 		{
 			if (!AGPermissions.IsPermissionGranted(permissions[i]))
 			{
-				list.Add(permissions[i]);
+				missingPermissions.Add(permissions[i]);
 			}
 		}
-		if (list.Count == 0)
+		if (missingPermissions.Count == 0)
 		{
 			// Reached only if every permission was granted after the prompt had decided to ask.
 			Debug.LogWarning("this shouldn't happen");
@@ -204,24 +204,24 @@ public class SelectionScreenLogic : MonoBehaviour
 		// Requests the full list, not only the missing entries gathered above.
 		AGPermissions.RequestPermissions(permissions, delegate(AGPermissions.PermissionRequestResult[] results)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool anyDenied = false;
+			bool permanentlyDenied = false;
 			foreach (AGPermissions.PermissionRequestResult permissionRequestResult in results)
 			{
 				if (permissionRequestResult.Status == AGPermissions.PermissionStatus.Denied)
 				{
-					flag = true;
+					anyDenied = true;
 					// Denied with no rationale flag means Android will no longer show its dialog,
 					// so only the settings screen can grant it.
 					if (!permissionRequestResult.ShouldShowRequestPermissionRationale)
 					{
-						flag2 = true;
+						permanentlyDenied = true;
 					}
 				}
 			}
-			if (flag)
+			if (anyDenied)
 			{
-				if (flag2)
+				if (permanentlyDenied)
 				{
 					PermissionWarningMessage();
 				}
