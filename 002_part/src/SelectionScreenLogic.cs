@@ -368,20 +368,20 @@ public class SelectionScreenLogic : MonoBehaviour
 		}
 		if (isStartMode)
 		{
-			MessagePopup popupWindow2;
-			if (pManager.GetPopupWindow(out popupWindow2))
+			MessagePopup messagePopup;
+			if (pManager.GetPopupWindow(out messagePopup))
 			{
 				// A second back press while our own exit popup is open quits without waiting for
 				// the answer.
-				if (popupWindow2.IsOpen && popupWindow2.CallerId == GetHashCode())
+				if (messagePopup.IsOpen && messagePopup.CallerId == GetHashCode())
 				{
 					Application.Quit();
 					return;
 				}
-				popupWindow2 = (pManager.OpenPopupWindow(OnConfirmExitGame, "MessagePopup", false) as MessagePopup);
-				popupWindow2.SetData(string.Empty, LocaManager.GetString(exitGameConfirmLocaId), true, LocaManager.GetString(exitGameAcceptLocaId), LocaManager.GetString(exitGameAbortLocaId));
+				messagePopup = (pManager.OpenPopupWindow(OnConfirmExitGame, "MessagePopup", false) as MessagePopup);
+				messagePopup.SetData(string.Empty, LocaManager.GetString(exitGameConfirmLocaId), true, LocaManager.GetString(exitGameAcceptLocaId), LocaManager.GetString(exitGameAbortLocaId));
 				// The caller id marks the popup as opened by this screen, for the check above.
-				popupWindow2.SetCallerId(GetHashCode());
+				messagePopup.SetCallerId(GetHashCode());
 			}
 		}
 		else
