@@ -502,12 +502,12 @@ public class SelectionScreenLogic : MonoBehaviour
 		if (wasFirstStart)
 		{
 			startLogoWindow.Close(false);
-			// Shows the news popup once per stored version; raise the constant 1 and this literal
-			// together to show it again.
-			if (PlayerPrefs.GetInt("horseAvailabilityVersion", 0) < 1)
+			// Shows the news popup once per stored version; raise horseAvailabilityVersion to show it
+			// again.
+			if (PlayerPrefs.GetInt(latestHorseAvailabilityVersion, 0) < horseAvailabilityVersion)
 			{
 				pManager.OpenPopupWindow("NewsPopup");
-				PlayerPrefs.SetInt("horseAvailabilityVersion", 1);
+				PlayerPrefs.SetInt(latestHorseAvailabilityVersion, horseAvailabilityVersion);
 			}
 		}
 		else
