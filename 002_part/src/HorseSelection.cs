@@ -119,8 +119,7 @@ public class HorseSelection : InputListener
     {
         RaycastHit hitInfo;
         if(Physics.Raycast(Camera.main.ScreenPointToRay(screenPosition), out hitInfo)){
-            HorseData horseData = hitInfo.collider.GetComponentInParent<HorseData>();
-            return horseData;
+            return hitInfo.collider.GetComponentInParent<HorseData>();
         }
         return null;
     }
