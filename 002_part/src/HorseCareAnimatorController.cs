@@ -172,7 +172,7 @@ public class HorseCareAnimatorController : MonoBehaviour
 
 	public void ResetHorseCareType()
 	{
-		animator.SetInteger(horseCareTypeHash, -1);
+		animator.SetInteger(horseCareTypeHash, horseCareReset);
 	}
 
 	public void SetSelectedState(bool val)
@@ -184,17 +184,17 @@ public class HorseCareAnimatorController : MonoBehaviour
 
 	public void SetAppleEatState()
 	{
-		animator.SetInteger(horseCareTypeHash, 0);
+		animator.SetInteger(horseCareTypeHash, horseCareTreat);
 	}
 
 	public void SetBrushState()
 	{
-		animator.SetInteger(horseCareTypeHash, 1);
+		animator.SetInteger(horseCareTypeHash, horseCareBrush);
 	}
 
 	public void SetStrokeState()
 	{
-		animator.SetInteger(horseCareTypeHash, 2);
+		animator.SetInteger(horseCareTypeHash, horseCareStroke);
 	}
 
 	public void EatApple()
