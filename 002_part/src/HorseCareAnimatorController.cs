@@ -100,26 +100,26 @@ public class HorseCareAnimatorController : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		IdleAnimationInterval idleAnimationInterval = null;
+		int extraIdleType = 0;
+		IdleAnimationInterval chosenInterval = null;
 		for (int i = 0; i < additionalIdleIntervals.Length; i++)
 		{
-			IdleAnimationInterval idleAnimationInterval2 = additionalIdleIntervals[i];
-			float num2 = Time.realtimeSinceStartup - idleAnimationInterval2.lastExecutionTime;
+			IdleAnimationInterval candidateInterval = additionalIdleIntervals[i];
+			float elapsed = Time.realtimeSinceStartup - candidateInterval.lastExecutionTime;
 			// Of all intervals that are due, the one run longest ago wins, so no single one crowds
 			// out the rest.
-			if (num2 > idleAnimationInterval2.interval && (idleAnimationInterval == null || idleAnimationInterval2.lastExecutionTime < idleAnimationInterval.lastExecutionTime))
+			if (elapsed > candidateInterval.interval && (chosenInterval == null || candidateInterval.lastExecutionTime < chosenInterval.lastExecutionTime))
 			{
-				idleAnimationInterval = idleAnimationInterval2;
-				num = i;
+				chosenInterval = candidateInterval;
+				extraIdleType = i;
 			}
 		}
-		if (idleAnimationInterval != null)
+		if (chosenInterval != null)
 		{
-			idleAnimationInterval.lastExecutionTime = Time.realtimeSinceStartup;
+			chosenInterval.lastExecutionTime = Time.realtimeSinceStartup;
 			// The array index is the ExtraIdleType the animator receives, so reordering the array
 			// changes which clip plays.
-			animator.SetInteger(horseExtraIdleTypeHash, num);
+			animator.SetInteger(horseExtraIdleTypeHash, extraIdleType);
 			animator.SetTrigger(horseExtraIdleTriggerHash);
 		}
 	}
