@@ -137,16 +137,16 @@ public class HorseCareAnimatorController : MonoBehaviour
 		{
 			// Runs in LateUpdate so the neck turn is applied on top of the pose the animator has
 			// already set.
-			Quaternion to = Quaternion.LookRotation(-(neckTransform0.position - lookAtPosition).normalized, neckTransform0.up);
-			to = Quaternion.Euler(to.eulerAngles.x + neck0RotationOffset.x, to.eulerAngles.y + neck0RotationOffset.y, neck0RotationOffset.z);
+			Quaternion neck0Rotation = Quaternion.LookRotation(-(neckTransform0.position - lookAtPosition).normalized, neckTransform0.up);
+			neck0Rotation = Quaternion.Euler(neck0Rotation.eulerAngles.x + neck0RotationOffset.x, neck0Rotation.eulerAngles.y + neck0RotationOffset.y, neck0RotationOffset.z);
 			// The first neck bone turns at most half way, the second fully, spreading the turn
 			// along the neck.
-			to = Quaternion.Lerp(neckTransform0.rotation, to, 0.5f * currentLookAtWeight);
-			neckTransform0.rotation = to;
-			Quaternion to2 = Quaternion.LookRotation(-(neckTransform1.position - lookAtPosition).normalized, neckTransform1.up);
-			to2 = Quaternion.Euler(to2.eulerAngles.x + nexk1RotationOffset.x, to2.eulerAngles.y + nexk1RotationOffset.y, nexk1RotationOffset.z);
-			to2 = Quaternion.Lerp(neckTransform1.rotation, to2, currentLookAtWeight);
-			neckTransform1.rotation = to2;
+			neck0Rotation = Quaternion.Lerp(neckTransform0.rotation, neck0Rotation, 0.5f * currentLookAtWeight);
+			neckTransform0.rotation = neck0Rotation;
+			Quaternion neck1Rotation = Quaternion.LookRotation(-(neckTransform1.position - lookAtPosition).normalized, neckTransform1.up);
+			neck1Rotation = Quaternion.Euler(neck1Rotation.eulerAngles.x + nexk1RotationOffset.x, neck1Rotation.eulerAngles.y + nexk1RotationOffset.y, nexk1RotationOffset.z);
+			neck1Rotation = Quaternion.Lerp(neckTransform1.rotation, neck1Rotation, currentLookAtWeight);
+			neckTransform1.rotation = neck1Rotation;
 		}
 	}
 
