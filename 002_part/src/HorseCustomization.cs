@@ -26,18 +26,18 @@ public class HorseCustomization : MonoBehaviour
 			return;
 		}
 		hMaterials = horseMaterials;
-		Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>();
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
 		for (int i = 0; i < hMaterials.Length; i++)
 		{
 			HorseMaterial horseMaterial = hMaterials[i];
 			for (int j = 0; j < horseMaterial.renderObjectsNames.Length; j++)
 			{
-				string text = horseMaterial.renderObjectsNames[j];
-				for (int k = 0; k < componentsInChildren.Length; k++)
+				string renderObjectName = horseMaterial.renderObjectsNames[j];
+				for (int k = 0; k < renderers.Length; k++)
 				{
-					Renderer renderer = componentsInChildren[k];
+					Renderer renderer = renderers[k];
 					// Matched by exact object name; names with no renderer are skipped quietly.
-					if (renderer.name.CompareTo(text) == 0)
+					if (renderer.name.CompareTo(renderObjectName) == 0)
 					{
 						// sharedMaterial changes the material asset for everything that uses it,
 						// not a per-horse copy.
