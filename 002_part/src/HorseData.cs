@@ -30,7 +30,7 @@ public class HorseData : MonoBehaviour
 		get
 		{
 			// The key includes storeID, so horses without a store ID all share one saved name.
-			return PlayerPrefs.GetString("horseName" + storeID, horseName);
+			return PlayerPrefs.GetString(horseNamePlayerPrefsKey + storeID, horseName);
 		}
 	}
 
@@ -46,7 +46,7 @@ public class HorseData : MonoBehaviour
 	{
 		get
 		{
-			return PlayerPrefs.HasKey("horseName" + storeID);
+			return PlayerPrefs.HasKey(horseNamePlayerPrefsKey + storeID);
 		}
 	}
 
@@ -62,6 +62,6 @@ public class HorseData : MonoBehaviour
 
 	public void SetCustomizedName(string newName)
 	{
-		PlayerPrefs.SetString("horseName" + storeID, newName);
+		PlayerPrefs.SetString(horseNamePlayerPrefsKey + storeID, newName);
 	}
 }
