@@ -41,17 +41,17 @@ public class TreatCare : HorseCare.HorseCareItem
 		float magnitude = (Camera.main.WorldToScreenPoint(horseToTreat.mouthTransform.position) - screenPosition).magnitude;
 		// Screen distance to the mouth as a fraction of the diagonal, for example 200 px on a 2000
 		// px diagonal gives 0.1.
-		float num = magnitude / diagonal;
+		float relativeDistance = magnitude / diagonal;
 		// Depth goes from near the mouth at distance 0 toward treatMinDistanceFromCamera as the
 		// distance fraction rises to 1.
-		float z = Mathf.Lerp(Mathf.Abs(horseToTreat.mouthTransform.position.z - Camera.main.transform.position.z - treatMinDistanceFromMouth), treatMinDistanceFromCamera, num);
+		float z = Mathf.Lerp(Mathf.Abs(horseToTreat.mouthTransform.position.z - Camera.main.transform.position.z - treatMinDistanceFromMouth), treatMinDistanceFromCamera, relativeDistance);
 		Vector3 position = screenPosition;
 		position.z = z;
 		appleTreat.transform.position = Camera.main.ScreenToWorldPoint(position);
 		if (!eatingApple)
 		{
 			horseToTreat.horseCareAnimator.SetLookAtPosition(appleTreat.transform.position);
-			if (num < treatEatDepth)
+			if (relativeDistance < treatEatDepth)
 			{
 				horseToTreat.horseCareAnimator.EatApple();
 				eatingApple = true;
