@@ -72,8 +72,7 @@ public class TreatCare : HorseCare.HorseCareItem
 			OnHorseCareEnded();
 			munchApple = false;
 			appleTreat.SetActive(false);
-			ParticleSystem[] array = appleParticles;
-			foreach (ParticleSystem particleSystem in array)
+			foreach (ParticleSystem particleSystem in appleParticles)
 			{
 				particleSystem.Play();
 			}
