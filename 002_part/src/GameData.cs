@@ -20,36 +20,36 @@ public static class GameData
 
 	public static void SetLastPlayedCourseIndex(string location, int index)
 	{
-		PlayerPrefs.SetInt("lastPlayedCourseIndex" + location, index);
+		PlayerPrefs.SetInt(lastPlayedCourseIndexKey + location, index);
 		PlayerPrefs.Save();
 	}
 
 	public static int GetLatPlayedCourseIndex(string location)
 	{
-		return PlayerPrefs.GetInt("lastPlayedCourseIndex" + location, 0);
+		return PlayerPrefs.GetInt(lastPlayedCourseIndexKey + location, 0);
 	}
 
 	public static int GetTotalUnlockedCourses()
 	{
-		return PlayerPrefs.GetInt("unlockedCount");
+		return PlayerPrefs.GetInt(unlockedCountKey);
 	}
 
 	public static void DeleteCourseStats(string course)
 	{
-		PlayerPrefs.DeleteKey(course + "recordTime");
-		PlayerPrefs.DeleteKey(course + "recordStars");
-		PlayerPrefs.DeleteKey(course + "starCount");
-		PlayerPrefs.DeleteKey(course + "errorCount");
-		PlayerPrefs.DeleteKey(course + "recordErrorCount");
-		PlayerPrefs.DeleteKey(course + "completionTime");
+		PlayerPrefs.DeleteKey(course + recordTimeKey);
+		PlayerPrefs.DeleteKey(course + recordStarCountKey);
+		PlayerPrefs.DeleteKey(course + starCountKey);
+		PlayerPrefs.DeleteKey(course + errorCountKey);
+		PlayerPrefs.DeleteKey(course + recordErrorCountKey);
+		PlayerPrefs.DeleteKey(course + completionTimeKey);
 		PlayerPrefs.Save();
 	}
 
 	public static void SetCourseUserStats(string course, float completionTime, int starCount, int errorPoints, bool isUser = false)
 	{
-		string key = course + "recordTime";
-		string key2 = course + "recordErrorCount";
-		string key3 = course + "recordStars";
+		string key = course + recordTimeKey;
+		string key2 = course + recordErrorCountKey;
+		string key3 = course + recordStarCountKey;
 		float @float = PlayerPrefs.GetFloat(key, -1f);
 		int @int = PlayerPrefs.GetInt(key3, -1);
 		// With no record yet, any error count counts as a record.
@@ -58,8 +58,8 @@ public static class GameData
 		// one star, so a record of 0 stars still counts as never.
 		if (@int < 1 && !isUser && starCount > 0)
 		{
-			int int3 = PlayerPrefs.GetInt("unlockedCount", 0);
-			PlayerPrefs.SetInt("unlockedCount", int3 + 1);
+			int int3 = PlayerPrefs.GetInt(unlockedCountKey, 0);
+			PlayerPrefs.SetInt(unlockedCountKey, int3 + 1);
 		}
 		if (errorPoints <= int2)
 		{
@@ -83,20 +83,20 @@ public static class GameData
 			PlayerPrefs.SetInt(key3, starCount);
 		}
 		// The last-run values are always overwritten, whether or not they set a record.
-		PlayerPrefs.SetInt(course + "starCount", starCount);
-		PlayerPrefs.SetInt(course + "errorCount", errorPoints);
-		PlayerPrefs.SetFloat(course + "completionTime", completionTime);
+		PlayerPrefs.SetInt(course + starCountKey, starCount);
+		PlayerPrefs.SetInt(course + errorCountKey, errorPoints);
+		PlayerPrefs.SetFloat(course + completionTimeKey, completionTime);
 		PlayerPrefs.Save();
 	}
 
 	public static void GetCourseUserStats(string course, out float completionTime, out float recordTime, out int starCount, out int recordStarCount, out int recordErrorPoints, out int lastErrorPoints)
 	{
 		// -1 in any output means the value was never saved.
-		completionTime = PlayerPrefs.GetFloat(course + "completionTime", -1f);
-		recordTime = PlayerPrefs.GetFloat(course + "recordTime", -1f);
-		starCount = PlayerPrefs.GetInt(course + "starCount", -1);
-		recordStarCount = PlayerPrefs.GetInt(course + "recordStars", -1);
-		recordErrorPoints = PlayerPrefs.GetInt(course + "recordErrorCount", -1);
-		lastErrorPoints = PlayerPrefs.GetInt(course + "errorCount", -1);
+		completionTime = PlayerPrefs.GetFloat(course + completionTimeKey, -1f);
+		recordTime = PlayerPrefs.GetFloat(course + recordTimeKey, -1f);
+		starCount = PlayerPrefs.GetInt(course + starCountKey, -1);
+		recordStarCount = PlayerPrefs.GetInt(course + recordStarCountKey, -1);
+		recordErrorPoints = PlayerPrefs.GetInt(course + recordErrorCountKey, -1);
+		lastErrorPoints = PlayerPrefs.GetInt(course + errorCountKey, -1);
 	}
 }
