@@ -47,40 +47,40 @@ public static class GameData
 
 	public static void SetCourseUserStats(string course, float completionTime, int starCount, int errorPoints, bool isUser = false)
 	{
-		string key = course + recordTimeKey;
-		string key2 = course + recordErrorCountKey;
-		string key3 = course + recordStarCountKey;
-		float @float = PlayerPrefs.GetFloat(key, -1f);
-		int @int = PlayerPrefs.GetInt(key3, -1);
+		string courseRecordTimeKey = course + recordTimeKey;
+		string courseRecordErrorCountKey = course + recordErrorCountKey;
+		string courseRecordStarCountKey = course + recordStarCountKey;
+		float recordTime = PlayerPrefs.GetFloat(courseRecordTimeKey, -1f);
+		int recordStarCount = PlayerPrefs.GetInt(courseRecordStarCountKey, -1);
 		// With no record yet, any error count counts as a record.
-		int int2 = PlayerPrefs.GetInt(key2, int.MaxValue);
+		int recordErrorCount = PlayerPrefs.GetInt(courseRecordErrorCountKey, int.MaxValue);
 		// The unlock count rises only the first time a non-user course is finished with at least
 		// one star, so a record of 0 stars still counts as never.
-		if (@int < 1 && !isUser && starCount > 0)
+		if (recordStarCount < 1 && !isUser && starCount > 0)
 		{
-			int int3 = PlayerPrefs.GetInt(unlockedCountKey, 0);
-			PlayerPrefs.SetInt(unlockedCountKey, int3 + 1);
+			int unlockedCount = PlayerPrefs.GetInt(unlockedCountKey, 0);
+			PlayerPrefs.SetInt(unlockedCountKey, unlockedCount + 1);
 		}
-		if (errorPoints <= int2)
+		if (errorPoints <= recordErrorCount)
 		{
 			// Fewer errors always set a record; with equal errors only a faster time does.
-			if (errorPoints == int2)
+			if (errorPoints == recordErrorCount)
 			{
-				if (completionTime < @float || @float < 0f)
+				if (completionTime < recordTime || recordTime < 0f)
 				{
-					PlayerPrefs.SetFloat(key, completionTime);
-					PlayerPrefs.SetInt(key2, errorPoints);
+					PlayerPrefs.SetFloat(courseRecordTimeKey, completionTime);
+					PlayerPrefs.SetInt(courseRecordErrorCountKey, errorPoints);
 				}
 			}
 			else
 			{
-				PlayerPrefs.SetFloat(key, completionTime);
-				PlayerPrefs.SetInt(key2, errorPoints);
+				PlayerPrefs.SetFloat(courseRecordTimeKey, completionTime);
+				PlayerPrefs.SetInt(courseRecordErrorCountKey, errorPoints);
 			}
 		}
-		if (starCount > @int)
+		if (starCount > recordStarCount)
 		{
-			PlayerPrefs.SetInt(key3, starCount);
+			PlayerPrefs.SetInt(courseRecordStarCountKey, starCount);
 		}
 		// The last-run values are always overwritten, whether or not they set a record.
 		PlayerPrefs.SetInt(course + starCountKey, starCount);
