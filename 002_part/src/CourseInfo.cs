@@ -223,21 +223,20 @@ public class CourseInfo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Button indices here are 0 for OK and 1 for cancel, while MessagePopup reports 1 from
-	/// OkClicked and 0 from CancelClicked. Stats are reset and the editor opened only when result
-	/// is 1.
+	/// MessagePopup reports 1 from OkClicked and 0 from CancelClicked. Stats are reset and the
+	/// editor opened only on OK.
 	/// </summary>
 	void OnEditWarningCallback(int result)
 	{
-		const int okButton = 0;
-		const int cancelButton = 1;
+		const int cancelButton = 0;
+		const int okButton = 1;
 
-		if(result == okButton)
+		if(result == cancelButton)
 		{
 			courseSelectionLogic.popupManager.ClosePopupWindow(messagePopup.PopupIdentifier);
 		}
 
-		if(result == cancelButton)
+		if(result == okButton)
 		{
 			GameData.DeleteCourseStats(FilePath);
 			courseSelectionLogic.EditCourse(this);
