@@ -153,7 +153,7 @@ public class CourseSelectionLogic : MonoBehaviour
 			{
 				if(tempSort[index] == null)
 				{
-					CourseInfo courseInfo = Instantiate(courseSheetPrefab) as CourseInfo;
+					CourseInfo courseInfo = Instantiate(courseSheetPrefab);
 					tempSort[index] = courseInfo;
 					courseInfo.name = file.name;
 				}
