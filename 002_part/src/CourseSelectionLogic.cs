@@ -220,11 +220,11 @@ public class CourseSelectionLogic : MonoBehaviour
 	private void LoadUserCourses()
 	{
 		string rootFolder = Application.persistentDataPath + "/" + GamePlayData.SelectedLocationName + "/";
-		var directoryInfor = new DirectoryInfo(rootFolder);
+		var directoryInfo = new DirectoryInfo(rootFolder);
 
-		if(directoryInfor.Exists)
+		if(directoryInfo.Exists)
 		{
-			var courseFiles = new List<FileInfo>(directoryInfor.GetFiles());
+			var courseFiles = new List<FileInfo>(directoryInfo.GetFiles());
 			courseFiles.Sort(CompareFileDates);
 
 			for(int i = 0; i < courseFiles.Count; i++)
