@@ -20,17 +20,17 @@ public class RendererFader : MonoBehaviour
         myRenderer.material.color = myColor;
     }
 
-    public void SetFade(bool val)
+    public void SetFade(bool fadeIn)
     {
         fade = true;
         // A fade-in starts only from a target of 0 and a fade-out only from a target of 1, so
         // repeated calls with the same value do nothing.
-        if (val && currentAlphaTarget < Mathf.Epsilon)
+        if (fadeIn && currentAlphaTarget < Mathf.Epsilon)
         {
             gameObject.SetActive(true);
             currentAlphaTarget = 1;
         }
-        if (!val && Mathf.Approximately(currentAlphaTarget, 1f))
+        if (!fadeIn && Mathf.Approximately(currentAlphaTarget, 1f))
         {
             currentAlphaTarget = 0f;
             // Update may have disabled this component after a fade-in finished, so it is turned
