@@ -46,7 +46,7 @@ public class RewardedAds : MonoBehaviour
 		IronSourceEvents.onRewardedVideoAdShowFailedEvent += RewardedVideoAdShowFailedEvent;
 		IronSourceEvents.onInterstitialAdClosedEvent += InterstitialClose;
 		IronSourceEvents.onInterstitialAdOpenedEvent += InterstitialOpened;
-		IronSourceEvents.onInterstitialAdLoadFailedEvent += InterstialFailedLoad;
+		IronSourceEvents.onInterstitialAdLoadFailedEvent += InterstitialFailedLoad;
 		IronSourceEvents.onInterstitialAdReadyEvent += InterstitialReady;
 		IronSourceEvents.onInterstitialAdShowFailedEvent += InterstitialShowFailed;
 		IronSource.Agent.validateIntegration();
@@ -63,7 +63,7 @@ public class RewardedAds : MonoBehaviour
 		Debug.LogError(error.getDescription());
 	}
 
-	private void InterstialFailedLoad(IronSourceError error)
+	private void InterstitialFailedLoad(IronSourceError error)
 	{
 		Debug.LogError(error.getDescription());
 	}
