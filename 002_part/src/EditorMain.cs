@@ -186,7 +186,7 @@ public class EditorMain : MonoBehaviour
 
     // Ordered only when the last ordered index equals the obstacle count, e.g. 3 obstacles need
     // index 3.
-    isOrderedStateImage.sprite = playerSpawnExists && obstacleCount > 0 && editorTool.LastOrderedObstacle == obstacleCount ? validStateSprite : invalidStateSprite;
+    isOrderedStateImage.sprite = playerSpawnExists && obstacleCount > 0 && editorTool.LastOrderedObstacleIndex == obstacleCount ? validStateSprite : invalidStateSprite;
 
     Command currentCommand = EditorCommands.GetCurrentCommand();
 
@@ -282,7 +282,7 @@ public class EditorMain : MonoBehaviour
     instance.listenersBehaviour.CancelLocker(instance.objListTools);
 
     // Saving from the editor always writes -1 as the time target, so the timed icon stays invalid.
-    CourseData.SaveResult result = BasicSceneLogic.SaveNewCourse(fileName, -1, this.editorTool.LastOrderedObstacle);
+    CourseData.SaveResult result = BasicSceneLogic.SaveNewCourse(fileName, -1, this.editorTool.LastOrderedObstacleIndex);
 
     if (result != CourseData.SaveResult.SUCCESS)
     {

@@ -52,7 +52,7 @@ public class SceneObjectsTools : InputListener
     /// the children count; each order, unorder, create and delete adjusts it by one.
     /// </summary>
     int lastOrderedIndex = -1;
-    public int LastOrderedObstacle
+    public int LastOrderedObstacleIndex
     {
         get
         {

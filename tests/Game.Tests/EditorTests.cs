@@ -37,7 +37,7 @@ public class EditorTests : EngineTest
 		Assert.True(Main.UndoButton.interactable);
 		Assert.NotNull(Root.GetChild(0).GetComponentInChildren<PlayerSpawn>());
 		Near(new Vector3(0, 0, -8), Root.GetChild(0).position);
-		Assert.Equal(0, Tools.LastOrderedObstacle);
+		Assert.Equal(0, Tools.LastOrderedObstacleIndex);
 		Place(SpawnItem, new Vector3(5, 0, -8));
 		Assert.Equal(2, Root.childCount);
 		Click(Main.UndoButton);
@@ -169,21 +169,21 @@ public class EditorTests : EngineTest
 		Click(Main.orderButton);
 		Run(0.5f);
 		Tap(new Vector3(0, 1, -10));
-		Assert.Equal(0, Tools.LastOrderedObstacle);
+		Assert.Equal(0, Tools.LastOrderedObstacleIndex);
 		Tap(new Vector3(5, 1, 0));
 		Tap(new Vector3(-5, 1, 0));
-		Assert.Equal(2, Tools.LastOrderedObstacle);
+		Assert.Equal(2, Tools.LastOrderedObstacleIndex);
 		Tap(new Vector3(5, 1, 0));
-		Assert.Equal(1, Tools.LastOrderedObstacle);
+		Assert.Equal(1, Tools.LastOrderedObstacleIndex);
 		Near(new Vector3(-5, 0, 0), Root.GetChild(1).position);
 
 		Main.OnExitFromObstacleOrderModeClicked();
 		Run(0.5f);
 		Tap(new Vector3(-5, 1, 0));
 		Tools.toolsUI.OnDeleteClicked();
-		Assert.Equal(0, Tools.LastOrderedObstacle);
+		Assert.Equal(0, Tools.LastOrderedObstacleIndex);
 		Click(Main.UndoButton);
-		Assert.Equal(1, Tools.LastOrderedObstacle);
+		Assert.Equal(1, Tools.LastOrderedObstacleIndex);
 		Near(new Vector3(-5, 0, 0), Root.GetChild(1).position);
 	}
 
@@ -658,7 +658,7 @@ public class EditorTests : EngineTest
 	/// <summary>The placed objects in sibling order with their poses, and the ordered count.</summary>
 	static string State()
 	{
-		string state = Tools.LastOrderedObstacle.ToString();
+		string state = Tools.LastOrderedObstacleIndex.ToString();
 		foreach (Transform child in Root)
 		{
 			state += " " + child.GetComponent<SceneEditorObject>().MyAsset.name + child.position + child.eulerAngles;
